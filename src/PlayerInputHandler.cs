@@ -53,8 +53,7 @@ public class PlayerInputHandler : MonoBehaviour
 
     public void OnMove(InputValue value)
     {
-        // Input during dialogue is dropped, so the last direction is kept for when dialogue ends.
-        if (inDialogue) { return; }
+        // Input during dialogue is kept; Update does not move while talking.
         Vector2 moveVector = value.Get<Vector2>();
         this.moveDirection = moveVector;
     }
@@ -70,7 +69,8 @@ public class PlayerInputHandler : MonoBehaviour
     public void OnTriggerExit2D(Collider2D collision)
     {
         Debug.Log($"Left collider {collision.gameObject.name}");
-        // Leaving any trigger clears the current one, even when another is still overlapped.
+        // Leaving a trigger other than the current one keeps the current one.
+        if (collision.GetComponent<Interactable>() != currentInteractable) { return; }
         currentInteractable = null;
         interactionText.SetText("");
     }

@@ -159,8 +159,8 @@ public class GameTests : IDisposable
         Game.Step("move 1 0");
         Game.Step("enter Villager");
         Game.Step("interact");
-        Assert.Equal("Player at (0.6, 0) wearing [], walking, talking", Game.Step("move 0 1"));
-        Assert.StartsWith("Player at (0.8, 0) wearing [], walking", Enter("interact"));
+        Assert.Equal("Player at (0.6, 0) wearing [], walking, talking", Game.Step("move 0 0"));
+        Assert.StartsWith("Player at (0.6, 0) wearing [], idle", Enter("interact"));
     }
 
     [Fact]
