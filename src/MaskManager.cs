@@ -29,9 +29,9 @@ public class MaskManager : MonoBehaviour
         if (!PlayerPrefs.HasKey("selectedHead"))
             PlayerPrefs.SetString("selectedHead", "None");
         
-        var selectedMask = PlayerPrefs.GetString("selectedEye");
-        var selectedNose = PlayerPrefs.GetString("selectedMouth");
-        var selectedEyes = PlayerPrefs.GetString("selectedHead");
+        var selectedEye = PlayerPrefs.GetString("selectedEye");
+        var selectedMouth = PlayerPrefs.GetString("selectedMouth");
+        var selectedHead = PlayerPrefs.GetString("selectedHead");
 
         // Instance is set in Start, so callers from other Start methods depend on execution order.
         Instance = GetComponent<MaskManager>();
@@ -43,27 +43,27 @@ public class MaskManager : MonoBehaviour
             components[comp.type].Add(comp);
         }
 
-        SelectedEyeComponent = FindMask(MaskComponent.Type.Eye, selectedMask);
-        SelectedMouthComponent = FindMask(MaskComponent.Type.Mouth, selectedNose);
-        SelectedHeadComponent = FindMask(MaskComponent.Type.Head, selectedEyes);
+        SelectedEyeComponent = FindMask(MaskComponent.Type.Eye, selectedEye);
+        SelectedMouthComponent = FindMask(MaskComponent.Type.Mouth, selectedMouth);
+        SelectedHeadComponent = FindMask(MaskComponent.Type.Head, selectedHead);
 
         // A saved name other than "None" must match a child under Player/Eyes, or Find returns
         // null and GetComponent throws.
-        if (selectedMask != "None")
+        if (selectedEye != "None")
         {
-            var eyeComponent = GameObject.Find("Player/Eyes/" + selectedMask).GetComponent<SpriteRenderer>();
+            var eyeComponent = GameObject.Find("Player/Eyes/" + selectedEye).GetComponent<SpriteRenderer>();
             eyeComponent.enabled = true;
         }
 
-        if (selectedEyes != "None")
+        if (selectedHead != "None")
         {
-            var headComponent = GameObject.Find("Player/Head/" + selectedEyes).GetComponent<SpriteRenderer>();
+            var headComponent = GameObject.Find("Player/Head/" + selectedHead).GetComponent<SpriteRenderer>();
             headComponent.enabled = true;
         }
 
-        if (selectedNose != "None")
+        if (selectedMouth != "None")
         {
-            var mouthComponent = GameObject.Find("Player/Mouth/" + selectedNose).GetComponent<SpriteRenderer>();
+            var mouthComponent = GameObject.Find("Player/Mouth/" + selectedMouth).GetComponent<SpriteRenderer>();
             mouthComponent.enabled = true;
         }
     }
