@@ -51,20 +51,17 @@ public class MaskManager : MonoBehaviour
         // null and GetComponent throws.
         if (selectedEye != "None")
         {
-            var eyeComponent = GameObject.Find("Player/Eyes/" + selectedEye).GetComponent<SpriteRenderer>();
-            eyeComponent.enabled = true;
+            GameObject.Find("Player/Eyes/" + selectedEye).GetComponent<SpriteRenderer>().enabled = true;
         }
 
         if (selectedHead != "None")
         {
-            var headComponent = GameObject.Find("Player/Head/" + selectedHead).GetComponent<SpriteRenderer>();
-            headComponent.enabled = true;
+            GameObject.Find("Player/Head/" + selectedHead).GetComponent<SpriteRenderer>().enabled = true;
         }
 
         if (selectedMouth != "None")
         {
-            var mouthComponent = GameObject.Find("Player/Mouth/" + selectedMouth).GetComponent<SpriteRenderer>();
-            mouthComponent.enabled = true;
+            GameObject.Find("Player/Mouth/" + selectedMouth).GetComponent<SpriteRenderer>().enabled = true;
         }
     }
 

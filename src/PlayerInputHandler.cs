@@ -54,8 +54,7 @@ public class PlayerInputHandler : MonoBehaviour
     public void OnMove(InputValue value)
     {
         // Input during dialogue is kept; Update does not move while talking.
-        Vector2 moveVector = value.Get<Vector2>();
-        this.moveDirection = moveVector;
+        this.moveDirection = value.Get<Vector2>();
     }
 
     public void OnTriggerEnter2D(Collider2D collision)
